@@ -509,15 +509,14 @@ namespace MarkUsToDWG
             var intersectIds = new List<ObjectId>();
 
           
-            // The loop stops one short of the last vertex, so the closing segment of a closed
-            // polyline is never tested and is left out of the replacement lines.
-            for (int i = 0; i < polyLine.NumberOfVertices - 1; i ++)
+            // A closed polyline has one more segment, from its last vertex back to the first.
+            for (int i = 0; i < polyLine.NumberOfVertices - (polyLine.Closed ? 0 : 1); i ++)
             {
                 var intersectpts1 = new List<PointF>();
                 using (var line = new Line())
                 {
                           line.StartPoint=new Point3d(polyLine.GetPoint2dAt(i).X,polyLine.GetPoint2dAt(i).Y,0);
-                          line.EndPoint=new Point3d(polyLine.GetPoint2dAt(i+1).X,polyLine.GetPoint2dAt(i+1).Y,0);
+                          line.EndPoint=new Point3d(polyLine.GetPoint2dAt((i+1)%polyLine.NumberOfVertices).X,polyLine.GetPoint2dAt((i+1)%polyLine.NumberOfVertices).Y,0);
                     // The rectangle is built from the corner at point 0, a width of |x3 − x0| and
                     // a height of |y0 − y1|. This assumes the clip markup lists its corners in
                     // that order.
@@ -1067,23 +1066,19 @@ namespace MarkUsToDWG
         }
 
         /// <summary>
-        /// True when a min or max corner of one box lies within the other box. Two boxes that cross
-        /// in a plus shape, with no corner inside the other, are reported as not intersecting.
+        /// True when the two boxes overlap or touch: their X ranges meet and their Y ranges meet.
         /// </summary>
         public static bool IsIntersect(Point3d minA, Point3d maxA, Point3d minB, Point3d maxB)
         {
-            var blnA = (((minA.X >= minB.X) && (minA.Y <= maxB.Y)) && ((minA.X <= maxB.X) && (minA.Y >= minB.Y))) ||
-                       (((maxA.X >= minB.X) && (maxA.Y <= maxB.Y)) && ((maxA.X <= maxB.X) && (maxA.Y >= minB.Y)));
-            var blnB = (((minB.X >= minA.X) && (minB.Y <= maxA.Y)) && ((minB.X <= maxA.X) && (minB.Y >= minA.Y))) ||
-                       (((maxB.X >= minA.X) && (maxB.Y <= maxA.Y)) && ((maxB.X <= maxA.X) && (maxB.Y >= minA.Y)));
-            return blnA || blnB;
+            var blnA = (minA.X <= maxB.X) && (maxA.X >= minB.X);
+            var blnB = (minA.Y <= maxB.Y) && (maxA.Y >= minB.Y);
+            return blnA && blnB;
         }
 
         /// <summary>
-        /// Returns quantity + 2 points: p2, then quantity steps, then p1. The steps always move
-        /// toward +X and +Y from p2, because Math.Abs is used. For example, from (0,0) to (10,10)
-        /// with 10 steps gives (1,1)…(10,10). quantity must be above zero, or the division goes
-        /// wrong.
+        /// Returns quantity + 2 points: p2, then quantity steps from p2 toward p1, then p1. For
+        /// example, from p2 (0,0) to p1 (10,10) with 10 steps gives (1,1)…(10,10). quantity must
+        /// be above zero, or the division goes wrong.
         /// </summary>
         public static List<Point3d> GetLinePoints(Point3d p1, Point3d p2, int quantity)
         {
@@ -1091,8 +1086,8 @@ namespace MarkUsToDWG
             pnts[0] = p2;
             for (var i = 1; i <= quantity; i++)
             {
-                var x = (Math.Abs(p1.X - p2.X)/quantity)*i + p2.X;
-                var y = (Math.Abs(p1.Y - p2.Y)/quantity)*i + p2.Y;
+                var x = ((p1.X - p2.X)/quantity)*i + p2.X;
+                var y = ((p1.Y - p2.Y)/quantity)*i + p2.Y;
                 pnts[i] = new Point3d(x, y, 0);
             }
             pnts[quantity + 1] = p1;
@@ -1163,10 +1158,11 @@ namespace MarkUsToDWG
                 {
                     graphicsPath.Reset();
                     graphicsPath.StartFigure();
-                    // GraphicsPath angles are in degrees, while Arc angles are in radians. The
-                    // rectangle's corner is placed at the arc centre, not centred on it.
-                    graphicsPath.AddArc((float) arc.Center.X, (float) arc.Center.Y, (float) arc.Radius*2,
-                        (float) arc.Radius*2, (float) arc.StartAngle, (float) arc.TotalAngle);
+                    // GraphicsPath takes the corner of the arc's bounding square and angles in
+                    // degrees, while Arc angles are in radians.
+                    graphicsPath.AddArc((float) (arc.Center.X - arc.Radius), (float) (arc.Center.Y - arc.Radius),
+                        (float) arc.Radius*2, (float) arc.Radius*2, (float) (arc.StartAngle*180/Math.PI),
+                        (float) (arc.TotalAngle*180/Math.PI));
                     graphicsPath.CloseFigure();
                     var polClip = new List<IntPoint>(graphicsPath.PathPoints.Count());
                     foreach (var p in graphicsPath.PathPoints)
@@ -1225,13 +1221,8 @@ namespace MarkUsToDWG
                     pointsA.Add(pt);
                     if (i != 0)
                     {
-                        var disX = Math.Abs(pt.X - ptCur.X);
-                        var disY = Math.Abs(pt.Y - ptCur.Y);
-
-                        // Adds an estimated midpoint of each segment. The formula uses absolute
-                        // offsets, so it is exact only when the segment rises in X while it falls
-                        // in Y, or the reverse.
-                        var midPoit = new Point3d(ptCur.X + disX*0.5, pt.Y - disY*0.5, 0);
+                        // Adds the midpoint of each segment.
+                        var midPoit = new Point3d((ptCur.X + pt.X)*0.5, (ptCur.Y + pt.Y)*0.5, 0);
                         pointsA.Add(midPoit);
                     }
                     ptCur = pt;

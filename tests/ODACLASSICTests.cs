@@ -5,11 +5,19 @@ namespace MarkUsToDWG.Tests
     using System.IO;
     using System.Linq;
     using ClipperLib;
+    using Teigha.DatabaseServices;
     using Teigha.Geometry;
     using Xunit;
 
     public class ODACLASSICTests
     {
+        private static ObjectId AppendToModelSpace(Entity entity)
+        {
+            var db = new Database(false, false);
+            var btr = (BlockTableRecord) db.CurrentSpaceId.GetObject(OpenMode.ForWrite);
+            return btr.AppendEntity(entity);
+        }
+
         private static List<IntPoint> Square(long minX, long minY, long maxX, long maxY)
         {
             return new List<IntPoint>
@@ -76,6 +84,64 @@ namespace MarkUsToDWG.Tests
             Assert.Equal(new[] { 5L, 10L }, overlap[0].Select(p => p.X).Distinct().OrderBy(x => x));
 
             Assert.Empty(ODACLASSIC.GetIntersection(subject, new List<List<IntPoint>> { Square(20, 20, 30, 30) }));
+        }
+
+        [Fact]
+        public void IsIntersectWithIDSamplesLinesAndPolylinesAlongThemselves()
+        {
+            var boxMin = new Point3d(-1, -1, 0);
+            var forward = AppendToModelSpace(new Line { StartPoint = new Point3d(0, 0, 0), EndPoint = new Point3d(10, 0, 0) });
+            var backward = AppendToModelSpace(new Line { StartPoint = new Point3d(10, 0, 0), EndPoint = new Point3d(0, 0, 0) });
+            Assert.True(ODACLASSIC.IsIntersectWithID(forward, boxMin, new Point3d(11, 1, 0)));
+            Assert.True(ODACLASSIC.IsIntersectWithID(backward, boxMin, new Point3d(11, 1, 0)));
+
+            var polyline = new Polyline();
+            polyline.AddVertexAt(0, new Point2d(0, 10), 0, 0, 0);
+            polyline.AddVertexAt(1, new Point2d(10, 0), 0, 0, 0);
+            Assert.True(ODACLASSIC.IsIntersectWithID(AppendToModelSpace(polyline), boxMin, new Point3d(11, 11, 0)));
+
+            var touching = AppendToModelSpace(new Line { StartPoint = new Point3d(11, 0, 0), EndPoint = new Point3d(20, 0, 0) });
+            Assert.True(ODACLASSIC.IsIntersectWithID(touching, boxMin, new Point3d(11, 1, 0), true));
+            Assert.False(ODACLASSIC.IsIntersectWithID(touching, boxMin, new Point3d(11, 1, 0)));
+        }
+
+        [Fact]
+        public void IsIntersectComparesTheRangesOfBothAxes()
+        {
+            Assert.True(ODACLASSIC.IsIntersect(new Point3d(0, 0, 0), new Point3d(10, 10, 0),
+                new Point3d(5, -5, 0), new Point3d(15, 5, 0)));
+            Assert.True(ODACLASSIC.IsIntersect(new Point3d(0, 4, 0), new Point3d(10, 6, 0),
+                new Point3d(4, 0, 0), new Point3d(6, 10, 0)));
+            Assert.False(ODACLASSIC.IsIntersect(new Point3d(0, 0, 0), new Point3d(1, 1, 0),
+                new Point3d(2, 0, 0), new Point3d(3, 1, 0)));
+        }
+
+        [Fact]
+        public void IntersectWithTurnsCirclesAndArcsIntoTheirShapes()
+        {
+            var subject = new List<List<IntPoint>> { Square(5, 5, 15, 15) };
+            var result = new List<List<IntPoint>>();
+            var circle = new Circle { Center = new Point3d(0, 0, 0), Radius = 10 };
+            AppendToModelSpace(circle);
+            Assert.True(ODACLASSIC.IntersectWith(subject, circle, ref result));
+
+            var arc = new Arc(new Point3d(0, 0, 0), 10, 0, Math.PI / 2);
+            AppendToModelSpace(arc);
+            Assert.True(ODACLASSIC.IntersectWith(subject, arc, ref result));
+        }
+
+        [Fact]
+        public void GetParampointsPutsItsPointsOnTheArc()
+        {
+            var arc = new Arc(new Point3d(0, 0, 0), 10, 0, Math.PI / 2);
+            var points = ODACLASSIC.GetParampoints(arc, 6);
+
+            Assert.Equal(6, points.Count);
+            Assert.All(points, p =>
+            {
+                Assert.Equal(10, Math.Sqrt(p.X * p.X + p.Y * p.Y), 6);
+                Assert.InRange(Math.Atan2(p.Y, p.X), 0, Math.PI / 2);
+            });
         }
     }
 }
