@@ -24,7 +24,6 @@ namespace MarkUsODAConvertor
             using (var polyline = new Polyline())
             {
                 btr.AppendEntity(polyline);
-                var index = 0;
                 for (var i = 0; i < points.Count - 1; i++)
                 {
                     var start = points[i];
@@ -36,12 +35,12 @@ namespace MarkUsODAConvertor
                     {
                         var vertex = new Point2d(start.X + (end.X - start.X) * j / count,
                             start.Y + (end.Y - start.Y) * j / count);
-                        polyline.AddVertexAt(index++, vertex, isArc ? 1 : 0, 0, 0);
+                        polyline.AddVertexAt(polyline.NumberOfVertices, vertex, isArc ? 1 : 0, 0, 0);
                     }
                 }
 
                 var last = points.Last();
-                polyline.AddVertexAt(index, new Point2d(last.X, last.Y), 0, 0, 0);
+                polyline.AddVertexAt(polyline.NumberOfVertices, new Point2d(last.X, last.Y), 0, 0, 0);
                 polyline.Closed = closed;
                 polyline.Color = Color.FromColor(color);
                 polyline.Layer = "MarkUs";
