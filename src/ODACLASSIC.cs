@@ -14,7 +14,7 @@ namespace MarkUsToDWG
     using Teigha.GraphicsInterface;
     using Teigha.Runtime;
     using Color = Teigha.Colors.Color;
-    using Exception = Teigha.Runtime.Exception;
+    using Exception = System.Exception;
 
     /// <summary>
     /// Converts Mark-Us viewer markups into entities of an existing DWG and saves the result next
@@ -317,12 +317,12 @@ namespace MarkUsToDWG
                                                                     poly.AddVertexAt(j, point2ds[j], 0, 0, 0);
                                                                 }
 
-                                                                // Entities are removed from tempIds while the loop
-                                                                // runs over it. Each entity is opened for write
-                                                                // before the try, so a failure there escapes this
-                                                                // catch and ends the whole run through the outer
-                                                                // handler.
-                                                                foreach (ObjectId tempId in tempIds)
+                                                                // The loop runs over a copy of tempIds, so removing
+                                                                // erased entities from it skips none. Each entity is
+                                                                // opened for write before the try, so a failure there
+                                                                // escapes this catch and ends the whole run through
+                                                                // the outer handler.
+                                                                foreach (ObjectId tempId in tempIds.Cast<ObjectId>().ToList())
                                                                 {
                                                                     var entityFrmTempCol = (Entity) tempId.GetObject(OpenMode.ForWrite);
                                                                     try
@@ -379,7 +379,7 @@ namespace MarkUsToDWG
                                                                     poly.AddVertexAt(j, point2ds[j], 0, 0, 0);
                                                                 }
 
-                                                                foreach (ObjectId tempId in tempIds)
+                                                                foreach (ObjectId tempId in tempIds.Cast<ObjectId>().ToList())
                                                                 {
                                                                     var entityFrmTempCol = (Entity) tempId.GetObject(OpenMode.ForWrite);
                                                                     try
@@ -425,13 +425,14 @@ namespace MarkUsToDWG
                                                                 point3dCol.Add(ptCur);
                                                             }
 
-                                                            foreach (ObjectId tempId in tempIds)
+                                                            foreach (ObjectId tempId in tempIds.Cast<ObjectId>().ToList())
                                                             {
-                                                                // The list is changed by ClipLine and ClipPolyLine
-                                                                // while the loop runs, and each entity is opened for
-                                                                // write even when it is left unchanged.
+                                                                // The loop runs over a copy of the list, which ClipLine
+                                                                // and ClipPolyLine change, so their new pieces wait for
+                                                                // the next markup. Each entity is opened for write even
+                                                                // when it is left unchanged.
                                                                 var entityFrmTempCol = (Entity) tempId.GetObject(OpenMode.ForWrite);
-                                                                var tempExtents= entityFrmTempCol.Bounds.Value;
+                                                                var tempExtents= entityFrmTempCol.Bounds;
                                                                 if (tempId.ObjectClass == RXObject.GetClass(typeof(Circle)))
                                                                 {
                                                                     
@@ -885,7 +886,8 @@ namespace MarkUsToDWG
                     var tmp = propVal.Split(new[] {':'});
                     // Keys are matched by substring, in this order, so the earlier test wins. For
                     // example, "LineStyleSet" is caught by the "LineStyle" test, and any key
-                    // containing "Text" or "Color" falls into those branches.
+                    // containing "Text" or "Color", but for the TextControl type key and
+                    // FillColor, falls into those branches.
                     if (tmp[0].Contains("Angle"))
                     {
                         objMarkUs.Angle = Convert.ToDouble(tmp[1]);
@@ -950,7 +952,7 @@ namespace MarkUsToDWG
                             key = Convert.ToDouble(tmp[2]);
                         }
                     }
-                    else if (tmp[0].Contains("Text"))
+                    else if (tmp[0].Contains("Text") && !tmp[0].Contains("TextControl"))
                     {
                         // Only the carriage return, line feed, tab and quote escapes are turned
                         // back into characters. The surrounding quotes are removed by Substring,
@@ -996,7 +998,7 @@ namespace MarkUsToDWG
                         // A non-empty dash array means a dashed line, which is mapped to HIDDEN.
                         objMarkUs.LineType = (tmp[1] != "[]") && (!string.IsNullOrEmpty(tmp[1])) ? "HIDDEN" : "ByLayer";
                     }
-                    else if (tmp[0].Contains("Color"))
+                    else if (tmp[0].Contains("Color") && !tmp[0].Contains("FillColor"))
                     {
                         if (tmp[1] != "null")
                         {
@@ -1028,22 +1030,23 @@ namespace MarkUsToDWG
         }
 
         /// <summary>
-        /// Reads one markup per non-empty line. A parse exception leaves the reader open, because
-        /// it is not disposed on that path.
+        /// Reads one markup per non-empty line.
         /// </summary>
         public static List<MarkUsODAConvertor.EntityMarkUsDrawing> ReadMarkUs(string sMarkUsFilePath,MarkUsODAConvertor.ViewInfo viewInfo)
         {
             var markUsDrawEntList = new List<MarkUsODAConvertor.EntityMarkUsDrawing>();
-            var objReader = new StreamReader(sMarkUsFilePath);
-            var p_line = string.Empty;
-            while ((p_line = objReader.ReadLine()) != null)
+            using (var objReader = new StreamReader(sMarkUsFilePath))
             {
-                if (!string.IsNullOrEmpty(p_line))
+                var p_line = string.Empty;
+                while ((p_line = objReader.ReadLine()) != null)
                 {
-                    markUsDrawEntList.Add(ParseLine(p_line, viewInfo));
+                    if (!string.IsNullOrEmpty(p_line))
+                    {
+                        markUsDrawEntList.Add(ParseLine(p_line, viewInfo));
+                    }
                 }
+                objReader.Close();
             }
-            objReader.Close();
             return markUsDrawEntList;
         }
 
