@@ -236,9 +236,7 @@ namespace MarkUsToDWG
                                                                     // otherwise the text keeps the default style.
                                                                     if (tst.Has(objElement.FontName))
                                                                     {
-                                                                        ObjectId id = db.Textstyle;
-                                                                        id = tst[objElement.FontName];
-                                                                        text.TextStyleId = id;
+                                                                        text.TextStyleId = tst[objElement.FontName];
                                                                     }
                                                                 }
                                                             }
@@ -253,8 +251,7 @@ namespace MarkUsToDWG
                                                             var points3dColl = new Point3dCollection();
                                                             foreach (var point3d in point3ds)
                                                             {
-                                                                var ptCur = point3d;
-                                                                points3dColl.Add(ptCur);
+                                                                points3dColl.Add(point3d);
                                                             }
 
                                                             // The same closed 3D polyline is used for triangles
@@ -301,7 +298,7 @@ namespace MarkUsToDWG
                                                         case "InsideWhiteControl":
                                                             using (var poly = new Polyline())
                                                             {
-                                                                ObjectId insideId = btr.AppendEntity(poly);
+                                                                btr.AppendEntity(poly);
                                                                 poly.Closed = true;
                                                                 poly.Color = Color.FromColor(objElement.Color);
                                                                 poly.Layer = "MarkUs";
@@ -327,10 +324,9 @@ namespace MarkUsToDWG
                                                                     var entityFrmTempCol = (Entity) tempId.GetObject(OpenMode.ForWrite);
                                                                     try
                                                                     {
-                                                                        // Reading Bounds.Value throws for entities that have
-                                                                        // no extents; the catch logs these and the loop goes
-                                                                        // on.
-                                                                        var extentsA = entityFrmTempCol.Bounds.Value;
+                                                                        // IsIntersectWithID reads Bounds.Value, which throws
+                                                                        // for entities that have no extents; the catch logs
+                                                                        // these and the loop goes on.
                                                                         var extentsB = poly.Bounds.Value;
                                                                         if (IsIntersectWithID(tempId, extentsB.MinPoint, extentsB.MaxPoint))
                                                                         {
@@ -365,7 +361,7 @@ namespace MarkUsToDWG
                                                         case "OverlapWhiteControl":
                                                             using (var poly = new Polyline())
                                                             {
-                                                                ObjectId insideId = btr.AppendEntity(poly);
+                                                                btr.AppendEntity(poly);
                                                                 poly.Closed = true;
                                                                 poly.Color = Color.FromColor(objElement.Color);
                                                                 poly.Layer = "MarkUs";
@@ -384,7 +380,6 @@ namespace MarkUsToDWG
                                                                     var entityFrmTempCol = (Entity) tempId.GetObject(OpenMode.ForWrite);
                                                                     try
                                                                     {
-                                                                        var extentsA = entityFrmTempCol.Bounds.Value;
                                                                         var extentsB = poly.Bounds.Value;
                                                                         if (IsIntersectWithID(tempId, extentsB.MinPoint, extentsB.MaxPoint, true))
                                                                         {
@@ -418,12 +413,6 @@ namespace MarkUsToDWG
                                                             // clipping helpers work with PointF.
                                                             var clipPoint2ds = point3ds.ConvertAll(
                                                                 ca => new PointF((float) ca.X, (float) ca.Y));
-                                                            var point3dCol = new Point3dCollection();
-                                                            foreach (var point3d in point3ds)
-                                                            {
-                                                                var ptCur = point3d;
-                                                                point3dCol.Add(ptCur);
-                                                            }
 
                                                             foreach (ObjectId tempId in tempIds.Cast<ObjectId>().ToList())
                                                             {
@@ -432,7 +421,6 @@ namespace MarkUsToDWG
                                                                 // the next markup. Each entity is opened for write even
                                                                 // when it is left unchanged.
                                                                 var entityFrmTempCol = (Entity) tempId.GetObject(OpenMode.ForWrite);
-                                                                var tempExtents= entityFrmTempCol.Bounds;
                                                                 if (tempId.ObjectClass == RXObject.GetClass(typeof(Circle)))
                                                                 {
                                                                     
@@ -555,13 +543,13 @@ namespace MarkUsToDWG
                                 }
                                 if (intersectpts1[0].X < intersectpts1[1].X)
                                 {
-                                    line1EndPoint = new PointF((float)intersectpts1[0].X, (float)intersectpts1[0].Y);
-                                    line2Start = new PointF((float)intersectpts1[1].X, (float)intersectpts1[1].Y);
+                                    line1EndPoint = intersectpts1[0];
+                                    line2Start = intersectpts1[1];
                                 }
                                 else
                                 {
-                                    line1EndPoint = new PointF((float)intersectpts1[1].X, (float)intersectpts1[1].Y);
-                                    line2Start = new PointF((float)intersectpts1[0].X, (float)intersectpts1[0].Y);
+                                    line1EndPoint = intersectpts1[1];
+                                    line2Start = intersectpts1[0];
                                 }
                             }
                             else
@@ -581,13 +569,13 @@ namespace MarkUsToDWG
                                 }
                                 if (intersectpts1[0].Y > intersectpts1[1].Y)
                                 {
-                                    line1EndPoint = new PointF((float)intersectpts1[1].X, (float)intersectpts1[1].Y);
-                                    line2Start = new PointF((float)intersectpts1[0].X, (float)intersectpts1[0].Y);
+                                    line1EndPoint = intersectpts1[1];
+                                    line2Start = intersectpts1[0];
                                 }
                                 else
                                 {
-                                    line1EndPoint = new PointF((float)intersectpts1[0].X, (float)intersectpts1[0].Y);
-                                    line2Start = new PointF((float)intersectpts1[1].X, (float)intersectpts1[1].Y);
+                                    line1EndPoint = intersectpts1[0];
+                                    line2Start = intersectpts1[1];
                                 }
                             }
                                     
@@ -657,8 +645,8 @@ namespace MarkUsToDWG
                         using (var line4 = new Line())
                         {
                             btr.AppendEntity(line4);
-                            line4.StartPoint = ((Line)line).StartPoint;
-                            line4.EndPoint = ((Line)line).EndPoint;
+                            line4.StartPoint = line.StartPoint;
+                            line4.EndPoint = line.EndPoint;
                             line4.Color = colour;
                             line4.Linetype = lineType;
                             line4.Thickness = thickness;
@@ -736,13 +724,13 @@ namespace MarkUsToDWG
                         }
                         if (intersectpts1[0].X < intersectpts1[1].X)
                         {
-                            line1EndPoint = new PointF((float)intersectpts1[0].X, (float)intersectpts1[0].Y);
-                            line2Start = new PointF((float)intersectpts1[1].X, (float)intersectpts1[1].Y);
+                            line1EndPoint = intersectpts1[0];
+                            line2Start = intersectpts1[1];
                         }
                         else
                         {
-                            line1EndPoint = new PointF((float)intersectpts1[1].X, (float)intersectpts1[1].Y);
-                            line2Start = new PointF((float)intersectpts1[0].X, (float)intersectpts1[0].Y);
+                            line1EndPoint = intersectpts1[1];
+                            line2Start = intersectpts1[0];
                         }
                     }
                     else
@@ -761,13 +749,13 @@ namespace MarkUsToDWG
                         // and the upper one starts the second.
                         if (intersectpts1[0].Y > intersectpts1[1].Y)
                         {
-                            line1EndPoint = new PointF((float)intersectpts1[1].X, (float)intersectpts1[1].Y);
-                            line2Start = new PointF((float)intersectpts1[0].X, (float)intersectpts1[0].Y);
+                            line1EndPoint = intersectpts1[1];
+                            line2Start = intersectpts1[0];
                         }
                         else
                         {
-                            line1EndPoint = new PointF((float)intersectpts1[0].X, (float)intersectpts1[0].Y);
-                            line2Start = new PointF((float)intersectpts1[1].X, (float)intersectpts1[1].Y);
+                            line1EndPoint = intersectpts1[0];
+                            line2Start = intersectpts1[1];
                         }
                     }
 
@@ -1124,8 +1112,6 @@ namespace MarkUsToDWG
             var extentsB = entClip.Bounds.Value;
             var point3DMin = extentsB.MinPoint;
             var point3DMax = extentsB.MaxPoint;
-            var width = Math.Abs(point3DMax.X - point3DMin.X);
-            var height = Math.Abs(point3DMax.Y - point3DMin.Y);
             if (entClip.ObjectId.ObjectClass == RXObject.GetClass(typeof(Line)))
             {
                 var line = (Line) entClip;

@@ -380,13 +380,9 @@ namespace Teigha.DatabaseServices
         public Color Color { get; set; }
     }
 
-    public class TextStyleTableRecord : SymbolTableRecord
-    {
-    }
-
     /// <summary>
-    /// A drawing in memory: a block table with a model space, a layer table, and a text style
-    /// table that holds "Standard".
+    /// A drawing in memory: a block table with a model space, a layer table and a text style
+    /// table.
     /// </summary>
     public class Database : IDisposable
     {
@@ -396,9 +392,7 @@ namespace Teigha.DatabaseServices
             BlockTableId = blockTable.MakeResident();
             CurrentSpaceId = blockTable.Add(new BlockTableRecord { Name = "*Model_Space" });
             LayerTableId = new LayerTable().MakeResident();
-            var textStyleTable = new TextStyleTable();
-            TextStyleTableId = textStyleTable.MakeResident();
-            Textstyle = textStyleTable.Add(new TextStyleTableRecord { Name = "Standard" });
+            TextStyleTableId = new TextStyleTable().MakeResident();
         }
 
         public ObjectId BlockTableId { get; }
@@ -408,8 +402,6 @@ namespace Teigha.DatabaseServices
         public ObjectId LayerTableId { get; }
 
         public ObjectId TextStyleTableId { get; }
-
-        public ObjectId Textstyle { get; }
 
         /// <summary>
         /// Checks that the file is there. The stand-in reads no DWG content.
