@@ -814,9 +814,9 @@ namespace MarkUsToDWG
                 }
                 // The line is erased for any non-null result, even one with no crossing points,
                 // which removes it without adding any replacement.
-                var ObjId = line.ObjectId;
+                var lineId = line.ObjectId;
                 line.Erase();
-                ids.Remove(ObjId);
+                ids.Remove(lineId);
             }
         }
 
@@ -866,8 +866,8 @@ namespace MarkUsToDWG
 
                 var tempdata = p_line.Split(new[] { ',' });
 
-                var key = 0.0;
-                var key1 = string.Empty;
+                var pointX = 0.0;
+                var pointName = string.Empty;
                 for (var j = 0; j < tempdata.Length; j++)
                 {
                     var propVal = tempdata[j];
@@ -883,12 +883,12 @@ namespace MarkUsToDWG
                     else if (tmp[0].Contains("EndPoint"))
                     {
                         // A point object like EndPoint:{_x:1,_y:2} splits into three parts on the
-                        // colon. X is kept in key, and the following "_y" field is completed in
+                        // colon. X is kept in pointX, and the following "_y" field is completed in
                         // the final else branch.
                         if (tmp.Length == 3)
                         {
-                            key1 = "EndPoint";
-                            key = Convert.ToDouble(tmp[2]);
+                            pointName = "EndPoint";
+                            pointX = Convert.ToDouble(tmp[2]);
                         }
                     }
                     else if (tmp[0].Contains("Name"))
@@ -904,7 +904,7 @@ namespace MarkUsToDWG
                         // The first _x value sits in the same comma part as "PointSet". The loop
                         // then reads the following parts while they are _x or _y fields, and pairs
                         // each _y with the last X it saw.
-                        key = Convert.ToDouble(tmp[2]);
+                        pointX = Convert.ToDouble(tmp[2]);
                         j = j + 1;
                         var tempdata1 = tempdata[j].Split(new[] { ':' });
                         do 
@@ -916,18 +916,18 @@ namespace MarkUsToDWG
                                 {
                                     objMarkUs.PointSet = new List<Point2d>();
                                 }
-                                objMarkUs.PointSet.Add( new Point2d(key, Convert.ToDouble(propval)) );
+                                objMarkUs.PointSet.Add( new Point2d(pointX, Convert.ToDouble(propval)) );
                             }
                             else if (tempdata1[0].Contains("_x"))
                             {
-                                key = Convert.ToDouble(propval);
+                                pointX = Convert.ToDouble(propval);
                             }
                             j = j + 1;
                             // Reading past the last part throws when the point list is the final
                             // field of the record.
                             tempdata1 = tempdata[j].Split(new[] { ':' });
                         } while ((tempdata1[0].Contains("_x")) || (tempdata1[0].Contains("_y")));
-                        key = 0.0;
+                        pointX = 0.0;
                         // Steps back one part so that the outer loop's j++ lands on the first
                         // field after the point list.
                         j = j - 1;
@@ -936,8 +936,8 @@ namespace MarkUsToDWG
                     {
                         if (tmp.Length == 3)
                         {
-                            key1 = "StartPoint";
-                            key = Convert.ToDouble(tmp[2]);
+                            pointName = "StartPoint";
+                            pointX = Convert.ToDouble(tmp[2]);
                         }
                     }
                     else if (tmp[0].Contains("Text") && !tmp[0].Contains("TextControl"))
@@ -998,18 +998,18 @@ namespace MarkUsToDWG
                     {
                         // Any field not recognised above completes a pending Start or End point
                         // using its value after the colon, then clears the pending state.
-                        if (key1 == "EndPoint")
+                        if (pointName == "EndPoint")
                         {
                             var tempval = tmp[1].Replace("}", "");
-                            objMarkUs.EndPoint = new Point2d(key, Convert.ToDouble(tempval));
+                            objMarkUs.EndPoint = new Point2d(pointX, Convert.ToDouble(tempval));
                         }
-                        else if (key1 == "StartPoint")
+                        else if (pointName == "StartPoint")
                         {
                             var tempval = tmp[1].Replace("}", "");
-                            objMarkUs.StartPoint = new Point2d(key, Convert.ToDouble(tempval));
+                            objMarkUs.StartPoint = new Point2d(pointX, Convert.ToDouble(tempval));
                         }
-                        key1 = string.Empty;
-                        key = 0.0;
+                        pointName = string.Empty;
+                        pointX = 0.0;
                     }
                 }
             }
@@ -1183,9 +1183,9 @@ namespace MarkUsToDWG
             var extentsA = objentity.Bounds.Value;
             var pntAMin = extentsA.MinPoint;
             var pntAMax = extentsA.MaxPoint;
-            var i32A_Width = Math.Abs(pntAMax.X - pntAMin.X);
-            var i32A_Height = Math.Abs(pntAMax.Y - pntAMin.Y);
-            var pntcenter = new Point3d(pntAMin.X + i32A_Width*0.5, pntAMax.Y - i32A_Height*0.5, 0);
+            var widthA = Math.Abs(pntAMax.X - pntAMin.X);
+            var heightA = Math.Abs(pntAMax.Y - pntAMin.Y);
+            var pntcenter = new Point3d(pntAMin.X + widthA*0.5, pntAMax.Y - heightA*0.5, 0);
 
             var pointsA = new List<Point3d>();
             var pointsB = new List<Point3d>(); //标记点位集合
@@ -1211,8 +1211,8 @@ namespace MarkUsToDWG
                     if (i != 0)
                     {
                         // Adds the midpoint of each segment.
-                        var midPoit = new Point3d((ptCur.X + pt.X)*0.5, (ptCur.Y + pt.Y)*0.5, 0);
-                        pointsA.Add(midPoit);
+                        var midPoint = new Point3d((ptCur.X + pt.X)*0.5, (ptCur.Y + pt.Y)*0.5, 0);
+                        pointsA.Add(midPoint);
                     }
                     ptCur = pt;
                 }
@@ -1275,14 +1275,14 @@ namespace MarkUsToDWG
         public static List<Point3d> GetParampoints(Arc arc, double angleInterval)
         {
             var points = new List<Point3d>();
-            var startangle = arc.GetDistanceAtParameter(arc.StartParam);
-            var endangle = arc.GetDistanceAtParameter(arc.EndParam);
-            var thedivangle = startangle + (endangle - startangle)/angleInterval;
-            var curagngle = 0d;
+            var startDistance = arc.GetDistanceAtParameter(arc.StartParam);
+            var endDistance = arc.GetDistanceAtParameter(arc.EndParam);
+            var stepDistance = startDistance + (endDistance - startDistance)/angleInterval;
+            var distance = 0d;
             for (var i = 0; i < angleInterval; ++i)
             {
-                points.Add(arc.GetPointAtDist(curagngle));
-                curagngle += thedivangle;
+                points.Add(arc.GetPointAtDist(distance));
+                distance += stepDistance;
             }
             return points;
         }
