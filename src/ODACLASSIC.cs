@@ -1033,7 +1033,6 @@ namespace MarkUsToDWG
                         markUsDrawEntList.Add(ParseLine(p_line, viewInfo));
                     }
                 }
-                objReader.Close();
             }
             return markUsDrawEntList;
         }
